@@ -114,7 +114,8 @@ namespace ProcessTap
         }
 
         /// <summary>
-        /// Bytes that cannot be read stay 0, as ReadProcessMemory leaves them.
+        /// Bytes that cannot be read stay 0, as ReadProcessMemory leaves them; a failed write, as
+        /// with WriteProcessMemory, is dropped.
         /// </summary>
         private byte[] ReadBytes(uint aAddress, int aCount)
         {
@@ -132,10 +133,17 @@ namespace ProcessTap
             else
             {
                 // Unbuffered, so that only the asked bytes of the other process are touched.
-                using (FileStream lMemory = new FileStream("/proc/" + mTappedProcess.Id + "/mem", FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1))
+                try
                 {
-                    lMemory.Seek(aAddress, SeekOrigin.Begin);
-                    lMemory.Read(lBytes, 0, aCount);
+                    using (FileStream lMemory = new FileStream("/proc/" + mTappedProcess.Id + "/mem", FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1))
+                    {
+                        lMemory.Seek(aAddress, SeekOrigin.Begin);
+                        lMemory.Read(lBytes, 0, aCount);
+                    }
+                }
+                catch (IOException)
+                {
+                    // The process has just exited; the next tick reports it.
                 }
             }
             return lBytes;
@@ -154,10 +162,17 @@ namespace ProcessTap
             }
             else
             {
-                using (FileStream lMemory = new FileStream("/proc/" + mTappedProcess.Id + "/mem", FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                try
                 {
-                    lMemory.Seek(aAddress, SeekOrigin.Begin);
-                    lMemory.Write(aBytes, 0, aBytes.Length);
+                    using (FileStream lMemory = new FileStream("/proc/" + mTappedProcess.Id + "/mem", FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                    {
+                        lMemory.Seek(aAddress, SeekOrigin.Begin);
+                        lMemory.Write(aBytes, 0, aBytes.Length);
+                    }
+                }
+                catch (IOException)
+                {
+                    // The process has just exited; the next tick reports it.
                 }
             }
         }
