@@ -17,7 +17,7 @@ namespace ColobotModder.Tests
     sealed class Game : IDisposable
     {
         public readonly Process Process;
-        private string mLastLine;
+        private string mLastLine = "";
 
         public Game(string aArguments)
         {
