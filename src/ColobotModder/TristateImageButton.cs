@@ -119,9 +119,10 @@ namespace ColobotModder
             get { return mFirstImage; }
             set { 
 					mFirstImage = value;
-					// The control takes the first image's size, and OnResize then stretches the
-					// inner button to match.
-					this.Size = mFirstImage.Size;
+					// The control takes the first image's size, if there is one, and OnResize then
+					// stretches the inner button to match.
+					if (mFirstImage != null)
+						this.Size = mFirstImage.Size;
 					UpdateImage();
 			}
         }

@@ -63,5 +63,17 @@ namespace ColobotModder.Tests
                 Assert.Equal(PHASE.FIRST, lButton.State);
             }
         }
+
+        [Fact]
+        public void ClearingTheFirstImageKeepsTheSize()
+        {
+            using (TristateImageButton lButton = new TristateImageButton())
+            {
+                lButton.Image_First = new System.Drawing.Bitmap(48, 40);
+                lButton.Image_First = null;
+                Assert.Null(lButton.Image_First);
+                Assert.Equal(new System.Drawing.Size(48, 40), lButton.Size);
+            }
+        }
     }
 }
