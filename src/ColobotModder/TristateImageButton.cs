@@ -1,5 +1,4 @@
 using System;
-using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Linq;
@@ -45,7 +44,7 @@ namespace ColobotModder
 		/// </summary>
 		private BUTTON_PHASE  mOldPhase = BUTTON_PHASE.FIRST; // Stores nominal state
 		private int           mMaxToggleState = 3; // Between 2 and 4
-		private uint          mBitMask = (uint) 0; // Used for applying and extracting levels
+		private uint          mBitMask = 0; // Used for applying and extracting levels
         #endregion
 
         #region Attributes
